@@ -300,9 +300,8 @@ public class MainMenu : MonoBehaviour
         sound.Stop();
         sound.clip = gameStartClip;
 
-        // The start jingle plays only when the "music" key exists and equals 1. A player who never
-        // touched the music setting hears no jingle, even though Awake treats a missing key as on.
-        if (PlayerPrefs.HasKey("music") && PlayerPrefs.GetInt("music") == 1)
+        // The start jingle plays when music is on. A missing key counts as on, as in Awake.
+        if (!PlayerPrefs.HasKey("music") || PlayerPrefs.GetInt("music") == 1)
             sound.Play();
 
         // Scene indices: 0 is this menu, 1 is settings, 2 is the game.
