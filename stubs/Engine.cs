@@ -112,7 +112,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static int scene { get; private set; } = -1;
         public static bool quit { get; internal set; }
-        public static bool waiting => routines.Count > 0 || loading != null;
+        public static bool waiting => routines.Count > 0;
 
         // A fresh world, with PlayerPrefs read from that file.
         public static void Reset(string prefsFile)
