@@ -482,8 +482,8 @@ public class MainMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// A name equal to the current localized default is not written. A previously stored custom
-    /// name stays under its key until it is overwritten.
+    /// A name equal to the current localized default is not written, and removes a previously
+    /// stored custom name so the default shows next time.
     /// </summary>
     private void ManageNameSaves()
     {
@@ -497,11 +497,15 @@ public class MainMenu : MonoBehaviour
 
         if (inputFields[0].text != reservedName_1)
             PlayerPrefs.SetString("P1_Name", inputFields[0].text);
+        else PlayerPrefs.DeleteKey("P1_Name");
         if (inputFields[1].text != reservedName_2)
             PlayerPrefs.SetString("P2_Name", inputFields[1].text);
+        else PlayerPrefs.DeleteKey("P2_Name");
         if (inputFields[2].text != reservedName_3)
             PlayerPrefs.SetString("P3_Name", inputFields[2].text);
+        else PlayerPrefs.DeleteKey("P3_Name");
         if (inputFields[3].text != reservedName_4)
             PlayerPrefs.SetString("P4_Name", inputFields[3].text);
+        else PlayerPrefs.DeleteKey("P4_Name");
     }
 }

@@ -108,9 +108,10 @@ public class JobTests : IDisposable
     [Fact]
     public void TypedNameIsSavedDefaultIsNot()
     {
-        Open();
+        Open("string P1_Name Ann");
 
-        Do("type Name2 Bob", "click Settings");
+        // Setting a stored name back to the default drops it.
+        Do("type Name1 Player 1", "type Name2 Bob", "click Settings");
 
         Assert.Equal("Bob", PlayerPrefs.GetString("P2_Name"));
         Assert.False(PlayerPrefs.HasKey("P1_Name"));
