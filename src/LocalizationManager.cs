@@ -57,9 +57,9 @@ public class LocalizationManager
             for (int j = 0; j < result.xmlLocalizedStringNodes.Count; j++)
             {
                 // Each code in languages must match a field name on XMLLocalizedStringNode.
-                string m_value = (string)result.xmlLocalizedStringNodes[j].GetType().GetField(language).GetValue(result.xmlLocalizedStringNodes[j]);
+                string value = (string)result.xmlLocalizedStringNodes[j].GetType().GetField(language).GetValue(result.xmlLocalizedStringNodes[j]);
                 // A repeated id makes Add throw an ArgumentException.
-                languageDataDict.Add(result.xmlLocalizedStringNodes[j].id, m_value);
+                languageDataDict.Add(result.xmlLocalizedStringNodes[j].id, value);
             }
 
             localizedContent.Add(language, languageDataDict);
@@ -81,7 +81,7 @@ public class LocalizationManager
             // SystemLanguage enum names.
             systemLanguageString = javaLocaleInstance.Call<string>("getDisplayLanguage", locale_US);
         }
-        catch (System.Exception e)
+        catch (System.Exception)
         {
             //if can NOT, we just give default value from Application
             return Application.systemLanguage;
